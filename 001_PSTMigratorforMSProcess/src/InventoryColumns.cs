@@ -1,0 +1,12 @@
+/*
+ * Plain record of an inventory table column's name, class, length and found flag.
+ */
+namespace PST_Migrator_for_MS_Process;
+
+public class InventoryColumns
+{
+    public string ColumnName { get; set; }
+    public string ColumnClass { get; set; }
+    public string ColumnLength { get; set; }
+    public bool ColumnFound { get; set; }
+}
