@@ -17,5 +17,11 @@ namespace PST_Migrator_for_MS_Process {
             // errors surface then.
             return files.Where(f => extensions.Contains(f.Extension));
         }
+
+        // Enumerable.SkipLast is not in net48.
+        public static IEnumerable<T> SkipLast<T>(this IEnumerable<T> source, int count) {
+            List<T> items = source.ToList();
+            return items.Take(items.Count - count);
+        }
     }
 }

@@ -72,7 +72,7 @@ namespace PST_Migrator_for_MS_Process {
             // The "Header" message deletes and recreates the main log, so this call starts a fresh
             // file each run.
             WriteLogEntry(logFilePath, "Header", headerLine, 0);
-            Application.SetHighDpiMode(HighDpiMode.SystemAware);
+            // System DPI awareness is set by DpiAwareness in App.config (net48).
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             Application.Run(new Form1());
@@ -348,7 +348,7 @@ namespace PST_Migrator_for_MS_Process {
         /// Writes one tab-separated line. Paths shorter than four characters are skipped, every
         /// exception is swallowed, and it always returns false.
         /// </summary>
-        public static bool WriteLogEntry(string path, string message, string data, int errorLevel) {
+        public static bool WriteLogEntry(string path, string message, string data, int errorLevel = 0) {
             try {
                 if (path.Length >= 4) {
                     if (message == "Header") {
