@@ -11,7 +11,7 @@ namespace PSTMigrator.Tests
         [Test]
         public void ProgramStartsWithTabsAndSettingsGridAndSavesSettingsOnClose()
         {
-            Program.settings = TestSupport.NewSettings();
+            TestSupport.OpenForm(setupTables: false).Close();
             Program.settings.InventorySQL = "SELECT Path FROM SearchPath WHERE SearchCompleted IS NULL";
             Program.WriteRegSettings();
             string[] tabs = null;

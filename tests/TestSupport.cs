@@ -44,6 +44,7 @@ namespace PSTMigrator.Tests
         /// <summary>Fresh settings and an empty database, then a shown Form1.</summary>
         public static Form1 OpenForm(bool setupTables = true)
         {
+            foreach (Form1 open in Application.OpenForms.OfType<Form1>().ToList()) open.Close();
             Program.settings = NewSettings();
             Db.Exec("DROP SCHEMA public CASCADE; CREATE SCHEMA public");
             var form = new Form1();

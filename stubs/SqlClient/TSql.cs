@@ -29,6 +29,7 @@ namespace System.Data.SqlClient
             var output = new List<string>();
             bool alter = Regex.IsMatch(sql, @"^\s*ALTER\s+TABLE\b", RegexOptions.IgnoreCase);
             string limit = null;
+            bool newColumn = false;
             Func<int, Match> next = j => toks.Skip(j + 1).FirstOrDefault(t => !t.Groups["sp"].Success);
             for (int i = 0; i < toks.Count; i++)
             {
@@ -59,16 +60,19 @@ namespace System.Data.SqlClient
                     case "datetime": put = "timestamp"; break;
                     case "bit": put = "boolean"; break;
                     case "getdate": put = "now"; break;
-                    case "add" when alter: put = "ADD COLUMN IF NOT EXISTS"; break;
+                    case "add" when alter: put = "ADD COLUMN IF NOT EXISTS"; newColumn = true; break;
                     case "top" when after != null && Regex.IsMatch(after.Value, @"^\d+$"):
                         limit = after.Value;
                         i = toks.IndexOf(after);
                         continue;
+                    case "bigint": case "int": case "varchar": case "text": put = lower; break;
                     default:
-                        put = names.TryGetValue(lower, out string known) ? "\"" + known + "\""
+                        // A column that ALTER TABLE adds keeps the case it is written in.
+                        put = newColumn ? "\"" + word + "\"" : names.TryGetValue(lower, out string known) ? "\"" + known + "\""
                             : t.Groups["br"].Success ? "\"" + word + "\"" : word;
                         break;
                 }
+                if (put != "ADD COLUMN IF NOT EXISTS" && newColumn) newColumn = false;
                 // Bracketed names may stand side by side ("[A][nvarchar]"), so they get a space.
                 if (output.Count > 0 && Regex.IsMatch(output[output.Count - 1], @"[\w""]$")) output.Add(" ");
                 output.Add(put);
