@@ -45,6 +45,10 @@ namespace PSTMigrator.Tests
         public static Form1 OpenForm(bool setupTables = true)
         {
             foreach (Form1 open in Application.OpenForms.OfType<Form1>().ToList()) open.Close();
+            // A worker that ended by an exception leaves its static running flag set; each test starts clear.
+            foreach (string flag in new[] { "bw1Running", "bw2Running", "bw3Running" })
+                typeof(Form1).GetField(flag, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+            Program.excludedPaths.Clear();
             Program.settings = NewSettings();
             Db.Exec("DROP SCHEMA public CASCADE; CREATE SCHEMA public");
             var form = new Form1();
@@ -58,6 +62,15 @@ namespace PSTMigrator.Tests
 
         public static T Control<T>(Form1 form, string name) =>
             (T)typeof(Form1).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+
+        /// <summary>A mailbox file in the PST reader stand-in's form, last written two days ago.</summary>
+        public static string Mailbox(string path, params string[] lines)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllLines(path, new[] { "PST-MAILBOX" }.Concat(lines));
+            File.SetLastWriteTime(path, DateTime.Now.AddDays(-2));
+            return path;
+        }
 
         /// <summary>Runs the message loop until the worker is done.</summary>
         public static void WaitFor(Form1 form, string worker)

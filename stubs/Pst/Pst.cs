@@ -71,11 +71,11 @@ namespace pst
         private void Parse()
         {
             if (root != null) return;
-            if (lines.Length < 2 || lines[0] != "PST-MAILBOX" || !lines[1].StartsWith("folder:"))
+            if (lines.Length < 2 || lines[0] != "PST-MAILBOX")
                 throw new InvalidDataException("The file is not a readable PST.");
             var newStore = new MessageStore();
             var folders = new Dictionary<string, Folder>();
-            Folder current = null;
+            Folder current = null, newRoot = null;
             // A store without a password holds four zero bytes, as the program expects.
             newStore.Properties[MAPIProperties.PidTagPstPassword] = BinaryData.OfValue(BitConverter.GetBytes(0));
             foreach (string line in lines.Skip(1))
@@ -93,19 +93,21 @@ namespace pst
                         int slash = value.LastIndexOf('/');
                         current = new Folder();
                         current.Properties[MAPIProperties.PidTagDisplayName] = BinaryData.OfUnicode(value.Substring(slash + 1));
-                        if (folders.Count == 0) root = current;
+                        if (folders.Count == 0) newRoot = current;
                         else if (slash > 0 && folders.TryGetValue(value.Substring(0, slash), out Folder parent)) parent.SubFolders.Add(current);
                         else throw new InvalidDataException("Folder without parent: " + value);
                         folders[value] = current;
                         break;
-                    case "message":
+                    case "message" when current != null:
                         current.Messages.Add(ReadMessage(value));
                         break;
                     default:
                         throw new InvalidDataException("Unreadable line: " + line);
                 }
             }
+            if (newRoot == null) throw new InvalidDataException("The file holds no folder.");
             store = newStore;
+            root = newRoot;
         }
 
         /// <summary>"sender=a@b; account=...; receivedby=...; modified=2024-05-01 10:00:00".</summary>
