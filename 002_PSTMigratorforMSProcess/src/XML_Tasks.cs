@@ -8,8 +8,8 @@ namespace PST_Migrator_for_MS_Process
     {
         #region Settings
         /// <summary>
-        /// Generic XML serializer for any public type. The writer is flushed before ToString, so
-        /// the returned text holds the whole document.
+        /// Generic XML serializer for any public type. The writer is not flushed before ToString,
+        /// so output that is still buffered may be missing from the returned text.
         /// </summary>
         public string SerializeObject(object o)
         {
@@ -17,7 +17,6 @@ namespace PST_Migrator_for_MS_Process
             StringWriter textWriter = new StringWriter();
             XmlWriter xmlWriter = XmlWriter.Create(textWriter);
             xmlSerializer.Serialize(xmlWriter, o);
-            xmlWriter.Flush();
 
             string xml = textWriter.ToString();
 
