@@ -40,6 +40,18 @@ namespace PSTMigrator.Tests
         }
 
         [Test]
+        public void AddSqlColumnOpensTheColumnForm()
+        {
+            var form = TestSupport.OpenForm(setupTables: false);
+
+            TestSupport.Click(form, "Button1_Click");
+
+            var columnForm = Application.OpenForms.OfType<AddSQLColumn>().Single();
+            Assert.That(columnForm.dataGridView1.Columns.Cast<DataGridViewColumn>().Select(c => c.Name), Is.EqualTo(new[] { "ColumnName", "DataType", "ColumnLength" }));
+            columnForm.Close();
+        }
+
+        [Test]
         public void SettingsRoundTripThroughXml()
         {
             var settings = TestSupport.NewSettings();
