@@ -30,29 +30,33 @@ namespace System.Data.SqlClient
             bool alter = Regex.IsMatch(sql, @"^\s*ALTER\s+TABLE\b", RegexOptions.IgnoreCase);
             string limit = null;
             bool newColumn = false;
-            Func<int, Match> next = j => toks.Skip(j + 1).FirstOrDefault(t => !t.Groups["sp"].Success);
+            // The index of the next token that is not white space, or toks.Count.
+            Func<int, int> next = j => { do j++; while (j < toks.Count && toks[j].Groups["sp"].Success); return j; };
+            Func<int, string> value = j => j < toks.Count ? toks[j].Value : null;
             for (int i = 0; i < toks.Count; i++)
             {
                 Match t = toks[i];
                 if (t.Groups["str"].Success) { output.Add(t.Value.TrimStart('N', 'n')); continue; }
                 if (!t.Groups["w"].Success && !t.Groups["br"].Success) { output.Add(t.Value); continue; }
                 string word = t.Groups["w"].Success ? t.Value : t.Groups["br"].Value, lower = word.ToLowerInvariant();
-                Match after = next(i);
-                if ((lower == "dbo" || lower == (database ?? "").ToLowerInvariant()) && after?.Value == ".")
+                int after = next(i);
+                if ((lower == "dbo" || lower == (database ?? "").ToLowerInvariant()) && value(after) == ".")
                 {
-                    i = toks.IndexOf(after);
+                    i = after;
                     continue;
                 }
+                // A column that ALTER TABLE adds keeps the case it is written in.
+                bool addedColumn = newColumn;
+                newColumn = false;
                 string put;
                 switch (lower)
                 {
                     case "nvarchar":
-                        int open = after == null ? -1 : toks.IndexOf(after);
-                        Match size = open < 0 ? null : next(open);
-                        if (after?.Value == "(" && size != null && size.Value.ToUpperInvariant() == "MAX" && next(toks.IndexOf(size))?.Value == ")")
+                        int size = next(after), close = next(size);
+                        if (value(after) == "(" && value(size)?.ToUpperInvariant() == "MAX" && value(close) == ")")
                         {
                             put = "text";
-                            i = toks.IndexOf(next(toks.IndexOf(size)));
+                            i = close;
                         }
                         else put = "varchar";
                         break;
@@ -61,18 +65,16 @@ namespace System.Data.SqlClient
                     case "bit": put = "boolean"; break;
                     case "getdate": put = "now"; break;
                     case "add" when alter: put = "ADD COLUMN IF NOT EXISTS"; newColumn = true; break;
-                    case "top" when after != null && Regex.IsMatch(after.Value, @"^\d+$"):
-                        limit = after.Value;
-                        i = toks.IndexOf(after);
+                    case "top" when Regex.IsMatch(value(after) ?? "", @"^\d+$"):
+                        limit = value(after);
+                        i = after;
                         continue;
                     case "bigint": case "int": case "varchar": case "text": put = lower; break;
                     default:
-                        // A column that ALTER TABLE adds keeps the case it is written in.
-                        put = newColumn ? "\"" + word + "\"" : names.TryGetValue(lower, out string known) ? "\"" + known + "\""
+                        put = addedColumn ? "\"" + word + "\"" : names.TryGetValue(lower, out string known) ? "\"" + known + "\""
                             : t.Groups["br"].Success ? "\"" + word + "\"" : word;
                         break;
                 }
-                if (put != "ADD COLUMN IF NOT EXISTS" && newColumn) newColumn = false;
                 // Bracketed names may stand side by side ("[A][nvarchar]"), so they get a space.
                 if (output.Count > 0 && Regex.IsMatch(output[output.Count - 1], @"[\w""]$")) output.Add(" ");
                 output.Add(put);
