@@ -35,16 +35,16 @@ namespace PSTMigrator.Tests
             TestSupport.Mailbox(Path.Combine(src, "a.pst"), Clean);
             TestSupport.Mailbox(Path.Combine(src, "b.pst"), "folder: Top", "damaged item", "message: sender=b@contoso.com");
             TestSupport.Mailbox(Path.Combine(src, "licensed.pst"), Clean);
-            // The program names files by the part after the last backslash (MONO_IOMAP=all maps it).
-            foreach (string name in new[] { "a", "b", "gone" }) Row(src + "\\" + name + ".pst");
-            Row(src + "\\licensed.pst", ", \"TopSentSMTP\"", ", 'x@contoso.com'");
+            // Paths as the Inventory writes them, with the system's own separator.
+            foreach (string name in new[] { "a", "b", "gone" }) Row(Path.Combine(src, name + ".pst"));
+            Row(Path.Combine(src, "licensed.pst"), ", \"TopSentSMTP\"", ", 'x@contoso.com'");
             TestSupport.Control<TextBox>(form, "textBox2").Text = "SELECT * FROM Inventory WHERE AzCopyCompleted IS NULL";
 
             TestSupport.Click(form, "button4_Click");
             TestSupport.WaitFor(form, "backgroundWorker2");
 
             var rows = Db.Rows("SELECT \"PstPath\", \"SourceExists\", \"ScanPSTCompleted\", \"AZCopyCompleted\", \"AzCopyFileName\", \"SCANPSTResults\" FROM \"Inventory\" ORDER BY 1")
-                .ToDictionary(r => Regex.Match((string)r[0], @"\\(\w+)\.pst$").Groups[1].Value);
+                .ToDictionary(r => Path.GetFileNameWithoutExtension((string)r[0]));
             string container = Path.Combine(TestSupport.Work, "azure", "account.blob.core.windows.net", "pst");
             foreach (string name in new[] { "a", "b" })
             {
@@ -56,7 +56,7 @@ namespace PSTMigrator.Tests
             Assert.That(rows["gone"][1], Is.EqualTo("False"));
             Assert.That(rows["gone"][3], Is.Null);
             Assert.That(rows["licensed"][3], Is.Null);
-            Assert.That(TestSupport.Control<RichTextBox>(form, "richTextBox2").Text, Does.Contain("License not found. " + src + "\\licensed.pst"));
+            Assert.That(TestSupport.Control<RichTextBox>(form, "richTextBox2").Text, Does.Contain("License not found. " + Path.Combine(src, "licensed.pst")));
             Assert.That(Directory.GetFiles(local), Is.Empty);
         }
 

@@ -160,7 +160,7 @@ namespace PST_Migrator_for_MS_Process {
         }
         public string FileName() {
             try {
-                string[] parts = Regex.Split(path, Regex.Escape("\\"));
+                string[] parts = Regex.Split(path, @"[\\/]");
                 if (parts.Count() > 1) {
                     return parts.Last();
                 }
