@@ -16,6 +16,7 @@ namespace PSTMigrator.Tests
             Program.WriteRegSettings();
             string[] tabs = null;
             object gridObject = null;
+            int[] reportButtonHeights = null;
             var timer = new Timer { Interval = 200 };
             timer.Tick += (s, e) =>
             {
@@ -24,6 +25,7 @@ namespace PSTMigrator.Tests
                 timer.Stop();
                 tabs = TestSupport.Control<TabControl>(form, "tabControl1").TabPages.Cast<TabPage>().Select(p => p.Text).ToArray();
                 gridObject = TestSupport.Control<PropertyGrid>(form, "propertyGrid1").SelectedObject;
+                reportButtonHeights = new[] { "button15", "button16" }.Select(b => TestSupport.Control<Button>(form, b).Height).ToArray();
                 Program.settings.ReportSQL = "SELECT * FROM Inventory";
                 form.Close();
             };
@@ -31,7 +33,8 @@ namespace PSTMigrator.Tests
 
             typeof(Program).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
 
-            Assert.That(tabs, Is.SupersetOf(new[] { "Settings", "Inventory", "Process PSTs", "Import", "Removal", "Reports" }));
+            Assert.That(tabs, Is.EqualTo(new[] { "Welcome", "Settings", "Inventory", "Process PSTs", "Import", "Removal", "Reports" }));
+            Assert.That(reportButtonHeights[1], Is.EqualTo(reportButtonHeights[0]), "Load report SQL as high as Save report SQL");
             Assert.That(gridObject, Is.SameAs(Program.settings));
             Assert.That(Program.settings.InventorySQL, Does.StartWith("SELECT Path"), "settings loaded from the registry");
             Program.settings = null;

@@ -17,13 +17,10 @@ namespace PST_Migrator_for_MS_Process
             this.tabPage2 = new System.Windows.Forms.TabPage();
             this.tableLayoutPanel3 = new System.Windows.Forms.TableLayoutPanel();
             this.tabPage3 = new System.Windows.Forms.TabPage();
-            this.tableLayoutPanel8 = new System.Windows.Forms.TableLayoutPanel();
             this.tabPage5 = new System.Windows.Forms.TabPage();
             this.tableLayoutPanel9 = new System.Windows.Forms.TableLayoutPanel();
             this.tabPage7 = new System.Windows.Forms.TabPage();
             this.tableLayoutPanel10 = new System.Windows.Forms.TableLayoutPanel();
-            this.tabPage8 = new System.Windows.Forms.TabPage();
-            this.tableLayoutPanel6 = new System.Windows.Forms.TableLayoutPanel();
             this.richTextBox3 = new System.Windows.Forms.RichTextBox();
             this.propertyGrid1 = new System.Windows.Forms.PropertyGrid();
             this.SetupTables = new System.Windows.Forms.Button();
@@ -37,36 +34,23 @@ namespace PST_Migrator_for_MS_Process
             this.textBox2 = new System.Windows.Forms.TextBox();
             this.button4 = new System.Windows.Forms.Button();
             this.richTextBox2 = new System.Windows.Forms.RichTextBox();
-            this.button5 = new System.Windows.Forms.Button();
             this.textBox7 = new System.Windows.Forms.TextBox();
             this.button11 = new System.Windows.Forms.Button();
             this.button8 = new System.Windows.Forms.Button();
             this.tableLayoutPanel4 = new System.Windows.Forms.TableLayoutPanel();
             this.label3 = new System.Windows.Forms.Label();
-            this.textBox3 = new System.Windows.Forms.TextBox();
-            this.button6 = new System.Windows.Forms.Button();
-            this.tableLayoutPanel5 = new System.Windows.Forms.TableLayoutPanel();
-            this.button7 = new System.Windows.Forms.Button();
             this.label4 = new System.Windows.Forms.Label();
             this.textBox8 = new System.Windows.Forms.TextBox();
             this.button12 = new System.Windows.Forms.Button();
             this.richTextBox4 = new System.Windows.Forms.RichTextBox();
             this.label5 = new System.Windows.Forms.Label();
             this.textBox9 = new System.Windows.Forms.TextBox();
-            this.tableLayoutPanel11 = new System.Windows.Forms.TableLayoutPanel();
             this.textBox4 = new System.Windows.Forms.TextBox();
             this.button14 = new System.Windows.Forms.Button();
-            this.tableLayoutPanel13 = new System.Windows.Forms.TableLayoutPanel();
             this.button15 = new System.Windows.Forms.Button();
             this.button16 = new System.Windows.Forms.Button();
             this.button13 = new System.Windows.Forms.Button();
             this.richTextBox5 = new System.Windows.Forms.RichTextBox();
-            this.textBox5 = new System.Windows.Forms.TextBox();
-            this.button9 = new System.Windows.Forms.Button();
-            this.tableLayoutPanel7 = new System.Windows.Forms.TableLayoutPanel();
-            this.textBox6 = new System.Windows.Forms.TextBox();
-            this.button10 = new System.Windows.Forms.Button();
-            this.tableLayoutPanel12 = new System.Windows.Forms.TableLayoutPanel();
             this.openFileDialog1 = new System.Windows.Forms.OpenFileDialog();
             this.fileSystemWatcher1 = new System.IO.FileSystemWatcher();
             this.backgroundWorker1 = new System.ComponentModel.BackgroundWorker();
@@ -84,7 +68,6 @@ namespace PST_Migrator_for_MS_Process
             this.tabControl1.Controls.Add(this.tabPage3);
             this.tabControl1.Controls.Add(this.tabPage5);
             this.tabControl1.Controls.Add(this.tabPage7);
-            this.tabControl1.Controls.Add(this.tabPage8);
             // tabPage6
             this.tabPage6.Name = "tabPage6";
             this.tabPage6.Text = "Welcome";
@@ -99,6 +82,10 @@ namespace PST_Migrator_for_MS_Process
             // tableLayoutPanel2
             this.tableLayoutPanel2.Dock = System.Windows.Forms.DockStyle.Fill;
             this.tableLayoutPanel2.ColumnCount = 1;
+            this.tableLayoutPanel2.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Percent, 100F));
+            this.tableLayoutPanel2.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.AutoSize));
+            this.tableLayoutPanel2.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.AutoSize));
+            this.tableLayoutPanel2.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.AutoSize));
             this.tableLayoutPanel2.Name = "tableLayoutPanel2";
             this.tableLayoutPanel2.Controls.Add(this.propertyGrid1);
             this.tableLayoutPanel2.Controls.Add(this.SetupTables);
@@ -107,7 +94,6 @@ namespace PST_Migrator_for_MS_Process
             // propertyGrid1
             this.propertyGrid1.Name = "propertyGrid1";
             this.propertyGrid1.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.propertyGrid1.Height = 400;
             // SetupTables
             this.SetupTables.Name = "SetupTables";
             this.SetupTables.Dock = System.Windows.Forms.DockStyle.Fill;
@@ -166,7 +152,6 @@ namespace PST_Migrator_for_MS_Process
             this.tableLayoutPanel3.Controls.Add(this.textBox2);
             this.tableLayoutPanel3.Controls.Add(this.button4);
             this.tableLayoutPanel3.Controls.Add(this.richTextBox2);
-            this.tableLayoutPanel3.Controls.Add(this.button5);
             // label2
             this.label2.Name = "label2";
             this.label2.Text = "Process PSTs SQL";
@@ -184,23 +169,24 @@ namespace PST_Migrator_for_MS_Process
             // richTextBox2
             this.richTextBox2.Name = "richTextBox2";
             this.richTextBox2.Dock = System.Windows.Forms.DockStyle.Fill;
-            // button5
-            this.button5.Name = "button5";
-            this.button5.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.button5.Text = "Save";
             // tabPage3
             this.tabPage3.Name = "tabPage3";
             this.tabPage3.Text = "Import";
-            this.tabPage3.Controls.Add(this.tableLayoutPanel8);
-            // tableLayoutPanel8
-            this.tableLayoutPanel8.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.tableLayoutPanel8.ColumnCount = 1;
-            this.tableLayoutPanel8.Name = "tableLayoutPanel8";
-            this.tableLayoutPanel8.Controls.Add(this.textBox7);
-            this.tableLayoutPanel8.Controls.Add(this.button11);
-            this.tableLayoutPanel8.Controls.Add(this.button8);
-            this.tableLayoutPanel8.Controls.Add(this.tableLayoutPanel4);
-            this.tableLayoutPanel8.Controls.Add(this.tableLayoutPanel5);
+            this.tabPage3.Controls.Add(this.tableLayoutPanel4);
+            // tableLayoutPanel4
+            this.tableLayoutPanel4.Dock = System.Windows.Forms.DockStyle.Top;
+            this.tableLayoutPanel4.AutoSize = true;
+            this.tableLayoutPanel4.ColumnCount = 1;
+            this.tableLayoutPanel4.Name = "tableLayoutPanel4";
+            this.tableLayoutPanel4.Controls.Add(this.label3);
+            this.tableLayoutPanel4.Controls.Add(this.textBox7);
+            this.tableLayoutPanel4.Controls.Add(this.button11);
+            this.tableLayoutPanel4.Controls.Add(this.button8);
+            this.tableLayoutPanel4.Paint += new System.Windows.Forms.PaintEventHandler(this.tableLayoutPanel4_Paint);
+            // label3
+            this.label3.Name = "label3";
+            this.label3.Text = "Results file";
+            this.label3.AutoSize = true;
             // textBox7
             this.textBox7.Name = "textBox7";
             this.textBox7.Dock = System.Windows.Forms.DockStyle.Fill;
@@ -214,34 +200,6 @@ namespace PST_Migrator_for_MS_Process
             this.button8.Dock = System.Windows.Forms.DockStyle.Fill;
             this.button8.Text = "Import results";
             this.button8.Click += new System.EventHandler(this.button8_Click);
-            // tableLayoutPanel4
-            this.tableLayoutPanel4.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.tableLayoutPanel4.ColumnCount = 1;
-            this.tableLayoutPanel4.Name = "tableLayoutPanel4";
-            this.tableLayoutPanel4.Controls.Add(this.label3);
-            this.tableLayoutPanel4.Controls.Add(this.textBox3);
-            this.tableLayoutPanel4.Controls.Add(this.button6);
-            this.tableLayoutPanel4.Paint += new System.Windows.Forms.PaintEventHandler(this.tableLayoutPanel4_Paint);
-            // label3
-            this.label3.Name = "label3";
-            this.label3.Text = "Results file";
-            this.label3.AutoSize = true;
-            // textBox3
-            this.textBox3.Name = "textBox3";
-            this.textBox3.Dock = System.Windows.Forms.DockStyle.Fill;
-            // button6
-            this.button6.Name = "button6";
-            this.button6.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.button6.Text = "Browse";
-            // tableLayoutPanel5
-            this.tableLayoutPanel5.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.tableLayoutPanel5.ColumnCount = 1;
-            this.tableLayoutPanel5.Name = "tableLayoutPanel5";
-            this.tableLayoutPanel5.Controls.Add(this.button7);
-            // button7
-            this.button7.Name = "button7";
-            this.button7.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.button7.Text = "Open";
             // tabPage5
             this.tabPage5.Name = "tabPage5";
             this.tabPage5.Text = "Removal";
@@ -281,7 +239,10 @@ namespace PST_Migrator_for_MS_Process
             this.tableLayoutPanel10.Name = "tableLayoutPanel10";
             this.tableLayoutPanel10.Controls.Add(this.label5);
             this.tableLayoutPanel10.Controls.Add(this.textBox9);
-            this.tableLayoutPanel10.Controls.Add(this.tableLayoutPanel11);
+            this.tableLayoutPanel10.Controls.Add(this.textBox4);
+            this.tableLayoutPanel10.Controls.Add(this.button14);
+            this.tableLayoutPanel10.Controls.Add(this.button15);
+            this.tableLayoutPanel10.Controls.Add(this.button16);
             this.tableLayoutPanel10.Controls.Add(this.button13);
             this.tableLayoutPanel10.Controls.Add(this.richTextBox5);
             this.tableLayoutPanel10.Paint += new System.Windows.Forms.PaintEventHandler(this.tableLayoutPanel10_Paint);
@@ -295,13 +256,6 @@ namespace PST_Migrator_for_MS_Process
             this.textBox9.Dock = System.Windows.Forms.DockStyle.Fill;
             this.textBox9.Multiline = true;
             this.textBox9.Height = 80;
-            // tableLayoutPanel11
-            this.tableLayoutPanel11.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.tableLayoutPanel11.ColumnCount = 1;
-            this.tableLayoutPanel11.Name = "tableLayoutPanel11";
-            this.tableLayoutPanel11.Controls.Add(this.textBox4);
-            this.tableLayoutPanel11.Controls.Add(this.button14);
-            this.tableLayoutPanel11.Controls.Add(this.tableLayoutPanel13);
             // textBox4
             this.textBox4.Name = "textBox4";
             this.textBox4.Dock = System.Windows.Forms.DockStyle.Fill;
@@ -310,12 +264,6 @@ namespace PST_Migrator_for_MS_Process
             this.button14.Dock = System.Windows.Forms.DockStyle.Fill;
             this.button14.Text = "Report file";
             this.button14.Click += new System.EventHandler(this.button14_Click_1);
-            // tableLayoutPanel13
-            this.tableLayoutPanel13.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.tableLayoutPanel13.ColumnCount = 1;
-            this.tableLayoutPanel13.Name = "tableLayoutPanel13";
-            this.tableLayoutPanel13.Controls.Add(this.button15);
-            this.tableLayoutPanel13.Controls.Add(this.button16);
             // button15
             this.button15.Name = "button15";
             this.button15.Dock = System.Windows.Forms.DockStyle.Fill;
@@ -334,42 +282,6 @@ namespace PST_Migrator_for_MS_Process
             // richTextBox5
             this.richTextBox5.Name = "richTextBox5";
             this.richTextBox5.Dock = System.Windows.Forms.DockStyle.Fill;
-            // tabPage8
-            this.tabPage8.Name = "tabPage8";
-            this.tabPage8.Text = "Excluded Paths";
-            this.tabPage8.Controls.Add(this.tableLayoutPanel6);
-            // tableLayoutPanel6
-            this.tableLayoutPanel6.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.tableLayoutPanel6.ColumnCount = 1;
-            this.tableLayoutPanel6.Name = "tableLayoutPanel6";
-            this.tableLayoutPanel6.Controls.Add(this.textBox5);
-            this.tableLayoutPanel6.Controls.Add(this.button9);
-            this.tableLayoutPanel6.Controls.Add(this.tableLayoutPanel7);
-            this.tableLayoutPanel6.Controls.Add(this.tableLayoutPanel12);
-            // textBox5
-            this.textBox5.Name = "textBox5";
-            this.textBox5.Dock = System.Windows.Forms.DockStyle.Fill;
-            // button9
-            this.button9.Name = "button9";
-            this.button9.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.button9.Text = "Add";
-            // tableLayoutPanel7
-            this.tableLayoutPanel7.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.tableLayoutPanel7.ColumnCount = 1;
-            this.tableLayoutPanel7.Name = "tableLayoutPanel7";
-            this.tableLayoutPanel7.Controls.Add(this.textBox6);
-            this.tableLayoutPanel7.Controls.Add(this.button10);
-            // textBox6
-            this.textBox6.Name = "textBox6";
-            this.textBox6.Dock = System.Windows.Forms.DockStyle.Fill;
-            // button10
-            this.button10.Name = "button10";
-            this.button10.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.button10.Text = "Remove";
-            // tableLayoutPanel12
-            this.tableLayoutPanel12.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.tableLayoutPanel12.ColumnCount = 1;
-            this.tableLayoutPanel12.Name = "tableLayoutPanel12";
             // openFileDialog1
             this.openFileDialog1.FileName = "openFileDialog1";
             // fileSystemWatcher1
