@@ -67,6 +67,21 @@ namespace PSTMigrator.Tests
             Assert.That(TestSupport.Control<RichTextBox>(form, "richTextBox1").Text, Does.Contain("Getting paths to inventory.").And.Not.Contain("Inventory completed."));
         }
 
+        [Test]
+        public void RunPressedWhileAStoppedWorkerFinishesLeavesItStopped()
+        {
+            var form = TestSupport.OpenForm(setupTables: false);
+            // Stop was pressed and the worker is still finishing its current path.
+            typeof(Form1).GetField("bw1Running", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
+            Program.invRunning = false;
+
+            TestSupport.Answer(dialog => TestSupport.Press(dialog, "OK"));
+            TestSupport.Click(form, "button3_Click");
+
+            Assert.That(Program.invRunning, Is.False, "the stopped worker must not carry on");
+            Assert.That(TestSupport.Control<Button>(form, "button3").Text, Is.EqualTo("Run Inventory"));
+        }
+
         private static OBRARO_PST_Track Read(params string[] lines)
         {
             string path = TestSupport.Mailbox(Path.Combine(TestSupport.Work, "rules", Guid.NewGuid().ToString("N") + ".pst"), lines);

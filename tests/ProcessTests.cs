@@ -61,6 +61,21 @@ namespace PSTMigrator.Tests
         }
 
         [Test]
+        public void ProcessPressedWhileAStoppedWorkerFinishesLeavesItStopped()
+        {
+            var form = TestSupport.OpenForm(setupTables: false);
+            // Stop was pressed and the worker is still finishing its current file.
+            typeof(Form1).GetField("bw2Running", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
+            Program.pstProcessing = false;
+
+            TestSupport.Answer(dialog => TestSupport.Press(dialog, "OK"));
+            TestSupport.Click(form, "button4_Click");
+
+            Assert.That(Program.pstProcessing, Is.False, "the stopped worker must not carry on");
+            Assert.That(TestSupport.Control<Button>(form, "button4").Text, Is.EqualTo("Process PSTs"));
+        }
+
+        [Test]
         public void RemovalDeletesImportedFilesOnlyAfterYes()
         {
             var form = TestSupport.OpenForm();

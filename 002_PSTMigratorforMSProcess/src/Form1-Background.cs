@@ -527,11 +527,12 @@ namespace PST_Migrator_for_MS_Process
                 lastButton3Color = button3.BackColor;
 
                 button3.BackColor = Color.Red;
-                Program.invRunning = true;
-                // A new run starts only while the previous worker has not cleared bw1Running.
-                // Otherwise the button is reset and the user is told to wait.
+                // A new run starts only once the previous worker has cleared bw1Running, and only
+                // then is the run flag set, so a stopped worker that is still finishing its path
+                // does not carry on. Otherwise the button is reset and the user is told to wait.
                 if (!bw1Running)
                 {
+                    Program.invRunning = true;
                     backgroundWorker1.RunWorkerAsync();
                 }
                 else

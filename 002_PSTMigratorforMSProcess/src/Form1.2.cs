@@ -219,15 +219,15 @@ namespace PST_Migrator_for_MS_Process
                 button12.Text = "Stop Processing";
                 lastButton12Color = button12.BackColor;
                 button12.BackColor = Color.Red;
-                Program.pstRemovalRunning = true;
 
                 if (!bw3Running)
                 {
+                    Program.pstRemovalRunning = true;
                     backgroundWorker3.RunWorkerAsync();
                 }
                 else
                 {
-                    this.button12.Text = "Stop Processing";
+                    this.button12.Text = "Remove Processed PSTs";
                     this.button12.BackColor = lastButton12Color;
                     MessageBox.Show("Background worker still working.  Wait for current work to complete before running again.");
                 }

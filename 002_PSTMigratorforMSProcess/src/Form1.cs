@@ -714,16 +714,16 @@ namespace PST_Migrator_for_MS_Process
                 this.button4.Text = "Stop Processing";
                 lastButton4Color = this.button4.BackColor;
                 this.button4.BackColor = Color.Red;
-                Program.pstProcessing = true;
                 // A worker that is still finishing an earlier run cannot be started again, so the
-                // button is reverted and the user is told to wait.
+                // button is reverted, the run flag is left clear and the user is told to wait.
                 if (!bw2Running)
                 {
+                    Program.pstProcessing = true;
                     this.backgroundWorker2.RunWorkerAsync();
                 }
                 else
                 {
-                    this.button4.Text = "Stop Processing";
+                    this.button4.Text = "Process PSTs";
                     this.button4.BackColor = lastButton4Color;
                     MessageBox.Show("Background worker still working.  Wait for current work to complete before running again.");
                 }
