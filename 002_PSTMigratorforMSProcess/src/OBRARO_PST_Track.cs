@@ -174,16 +174,17 @@ namespace PST_Migrator_for_MS_Process {
         }
 
         /// <summary>
-        /// Rejoins every part but the last with backslashes; for example "C:\a\b.pst" gives "C:\a".
-        /// A path with no backslash is returned whole.
+        /// Rejoins every part but the last with backslashes; for example "C:\a\b.pst" gives "C:\a",
+        /// and "\\server\share\b.pst" keeps its leading backslashes. A path with no backslash is
+        /// returned whole.
         /// </summary>
         public string FolderName() {
             try {
-                string a = "";
+                string a = null;
                 string[] parts = Regex.Split(path, Regex.Escape("\\"));
                 if (parts.Count() > 1) {
                     foreach (string s in parts.SkipLast(1)) {
-                        if (a == "") {
+                        if (a == null) {
                             a += s;
                         }
                         else {
