@@ -37,7 +37,7 @@ namespace PST_Migrator_for_MS_Process
 
                 foreach (string line in lines)
                 {
-                    if (line.Length >= 0)
+                    if (line.Length > 0)
                     {
                         try
                         {
@@ -76,7 +76,7 @@ namespace PST_Migrator_for_MS_Process
 
                                     var updateQry = "UPDATE Inventory SET [ImportCompleted] = '" + importCompleted.ToString()
                                         + "', [ImportCompletedTimeStamp] = '" + DateTime.Now.ToString()
-                                        + "', [ImportResults] = '" + error.Replace("'", "''")
+                                        + "', [ImportResults] = '" + error
                                         + "', [RecordModified] = '" + DateTime.Now.ToString() + "'  WHERE [AzCopyFileName] = '" + splits[columns.Where(a => a.ColumnName == "PST Filename").First().Index].ToString() + "'";
 
                                     try
@@ -181,8 +181,11 @@ namespace PST_Migrator_for_MS_Process
                     if ((result == DialogResult.Cancel) | (result == DialogResult.Abort)) break;
                 }
             }
-            Program.settings.LastResultsFile = file;
-            this.textBox7.Text = Program.settings.LastResultsFile;
+            if (file != "")
+            {
+                Program.settings.LastResultsFile = file;
+                this.textBox7.Text = Program.settings.LastResultsFile;
+            }
         }
 
 
@@ -247,6 +250,7 @@ namespace PST_Migrator_for_MS_Process
 
         private void button13_Click(object sender, EventArgs e)
         {
+            SQL sql = null;
             try
             {
                 this.Invoke(new Action(() => { this.richTextBox5.Clear(); this.richTextBox5.AppendText("Starting report creation.\r\n"); }));
@@ -261,7 +265,7 @@ namespace PST_Migrator_for_MS_Process
                 Program.settings.ReportSQL = sqlS;
 
                 this.Invoke(new Action(() => { this.richTextBox5.AppendText("Connecting to SQL server.\r\n"); }));
-                SQL sql = new SQL(Program.settings.DBServer, Program.settings.DBName);
+                sql = new SQL(Program.settings.DBServer, Program.settings.DBName);
                 sql.ODB_OpenConnection();
 
                 SqlDataReader reader = sql.EX_Query(Program.settings.ReportSQL);
@@ -309,6 +313,11 @@ namespace PST_Migrator_for_MS_Process
             catch (Exception ex)
             {
                 Program.WriteLogEntry(Program.settings.LogFilePath, "Error running report.", ex.Message, 0);
+            }
+            finally
+            {
+                // Closing the connection also closes the report's reader, after a run or an error.
+                sql?.ODB_CloseConnection();
             }
 
         }
@@ -395,8 +404,11 @@ namespace PST_Migrator_for_MS_Process
                     if ((result == DialogResult.Cancel) | (result == DialogResult.Abort)) break;
                 }
             }
-            Program.settings.LastImportFilePath = file;
-            this.textBox4.Text = Program.settings.LastImportFilePath;
+            if (file != "")
+            {
+                Program.settings.LastImportFilePath = file;
+                this.textBox4.Text = Program.settings.LastImportFilePath;
+            }
         }
         private void ExcludedPathsLoad()
         {
