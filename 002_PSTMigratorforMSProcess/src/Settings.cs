@@ -12,13 +12,9 @@ namespace PST_Migrator_for_MS_Process
     {
 
         #region Global Settings
-        /// <summary>
-        /// FolderNameEditor opens a folder picker, so the grid's picker returns a folder even
-        /// though the description asks for a file.
-        /// </summary>
         [Category("Global")]
         [Description("Enter path or use file picker to select the file where activities are logged.")]
-        [Editor(typeof(FolderNameEditor), typeof(System.Drawing.Design.UITypeEditor))]
+        [Editor(typeof(FileNameEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public string LogFilePath
         {
             get { return logFilePath; }
@@ -28,7 +24,7 @@ namespace PST_Migrator_for_MS_Process
 
         [Category("Global")]
         [Description("Enter path or use file picker to select the file where inventory activities are logged.")]
-        [Editor(typeof(FolderNameEditor), typeof(System.Drawing.Design.UITypeEditor))]
+        [Editor(typeof(FileNameEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public string InvLogFilePath
         {
             get { return invLogFilePath; }
@@ -38,7 +34,7 @@ namespace PST_Migrator_for_MS_Process
 
         [Category("Global")]
         [Description("Enter path or use file picker to select the file where upload activities are logged.")]
-        [Editor(typeof(FolderNameEditor), typeof(System.Drawing.Design.UITypeEditor))]
+        [Editor(typeof(FileNameEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public string UploadLogFilePath
         {
             get { return uploadLogFilePath; }
