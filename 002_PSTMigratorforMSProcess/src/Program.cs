@@ -387,12 +387,12 @@ namespace PST_Migrator_for_MS_Process {
                     string logFileOnlyName = Path.GetFileNameWithoutExtension(logPath);
                     string logFileOnlyExt = Path.GetExtension(logPath);
 
-                    // Fields are not zero-padded, so different times can give the same name; for
-                    // example 1/12 and 11/2 both give "112". A name that already exists makes
+                    // Fields are zero-padded, so different times give different names; for example
+                    // 1/12 gives "0112" and 11/2 gives "1102". A name that already exists makes
                     // File.Move throw, and the log is not renamed.
-                    string updatedFileName = logFilePath + @"\" + logFileOnlyName + "-" + DateTime.Now.Month.ToString()
-                                                + DateTime.Now.Day.ToString() + DateTime.Now.Year.ToString() + DateTime.Now.Hour.ToString()
-                                                + DateTime.Now.Minute.ToString() + DateTime.Now.Second.ToString() + logFileOnlyExt;
+                    string updatedFileName = logFilePath + @"\" + logFileOnlyName + "-" + DateTime.Now.Month.ToString("00")
+                                                + DateTime.Now.Day.ToString("00") + DateTime.Now.Year.ToString() + DateTime.Now.Hour.ToString("00")
+                                                + DateTime.Now.Minute.ToString("00") + DateTime.Now.Second.ToString("00") + logFileOnlyExt;
                     File.Move(logPath, updatedFileName);
                 } else {
                     if(settings.VerboseLog) WriteLogEntry(logFilePath, "File does not exist to rename.", logPath, 7);
