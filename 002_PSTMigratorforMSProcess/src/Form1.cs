@@ -187,6 +187,7 @@ namespace PST_Migrator_for_MS_Process
         /// </summary>
         private static bool GetEmailFromPST(string path, ref OBRARO_PST_Track pstTrack)
         {
+            Stream pstStream = null;
             try
             {
                 bool countExceededSMTP = false;
@@ -199,7 +200,7 @@ namespace PST_Migrator_for_MS_Process
                 // FileShare.None opens the file exclusively, so a file that another process holds
                 // open throws here and the outer catch logs it. In that case the track keeps its
                 // defaults and the row is still written by the caller.
-                Stream pstStream = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.None);
+                pstStream = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.None);
                 PSTFile pstFile = PSTFile.Open(pstStream);
                 // Process PSTs
                 try
@@ -302,6 +303,8 @@ namespace PST_Migrator_for_MS_Process
             }
             catch (Exception ex)
             {
+                // A file that fails to read after the open is closed here, so it stays unlocked.
+                pstStream?.Close();
                 Program.WriteLogEntry(Program.settings.InvLogFilePath, "Error reading PST for addressing.", ex.Message);
             }
             return false;
