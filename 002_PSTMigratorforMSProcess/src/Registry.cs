@@ -209,14 +209,16 @@ namespace PST_Migrator_for_MS_Process
 
         /// <summary>
         /// DeleteValue throws when the value does not exist, so deleting a missing value produces a
-        /// log entry. The key is not closed here.
+        /// log entry. The key is closed either way.
         /// </summary>
         public void RegDeleteValue(string strRegKey, string strRegValue)
         {
             try
             {
-                RegistryKey oKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(strRegKey);
-                oKey.DeleteValue(strRegValue);
+                using (RegistryKey oKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(strRegKey))
+                {
+                    oKey.DeleteValue(strRegValue);
+                }
             }
             catch (Exception ex)
             {

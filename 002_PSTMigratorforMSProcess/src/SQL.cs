@@ -77,29 +77,36 @@ namespace PST_Migrator_for_MS_Process
 
             List<PointF> pointList = new List<PointF>();
             float prevYValue = (float)0.0;
-            while (sqlReader.Read())
+            // The reader is closed even when a row fails to parse, so the connection stays usable.
+            try
             {
-                if (prevYValue != (float.Parse(sqlReader["Y"].ToString())))
+                while (sqlReader.Read())
                 {
-                    // Date X values become tick counts cast to float, which loses precision at
-                    // tick scale. These values are only good for relative plotting.
-                    if (XisDates)
+                    if (prevYValue != (float.Parse(sqlReader["Y"].ToString())))
                     {
-                        DateTime initialDateTime = System.Convert.ToDateTime(sqlReader["X"].ToString());
-                        pointList.Add(SetPoint(initialDateTime.Ticks, float.Parse(sqlReader["Y"].ToString())));
+                        // Date X values become tick counts cast to float, which loses precision at
+                        // tick scale. These values are only good for relative plotting.
+                        if (XisDates)
+                        {
+                            DateTime initialDateTime = System.Convert.ToDateTime(sqlReader["X"].ToString());
+                            pointList.Add(SetPoint(initialDateTime.Ticks, float.Parse(sqlReader["Y"].ToString())));
+                        }
+                        else
+                        {
+                            pointList.Add(SetPoint(float.Parse(sqlReader["X"].ToString()), float.Parse(sqlReader["Y"].ToString())));
+                        }
+
                     }
-                    else
-                    {
-                        pointList.Add(SetPoint(float.Parse(sqlReader["X"].ToString()), float.Parse(sqlReader["Y"].ToString())));
-                    }
+                    // Parsing uses the current culture, so decimal separators in the query output must
+                    // match that culture.
+                    prevYValue = float.Parse(sqlReader["Y"].ToString());
 
                 }
-                // Parsing uses the current culture, so decimal separators in the query output must
-                // match that culture.
-                prevYValue = float.Parse(sqlReader["Y"].ToString());
-
             }
-            sqlReader.Close();
+            finally
+            {
+                sqlReader.Close();
+            }
 
             return pointList;
         }
