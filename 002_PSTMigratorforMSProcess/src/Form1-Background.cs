@@ -161,37 +161,43 @@ namespace PST_Migrator_for_MS_Process
 
                 oSheet.get_Range("A1", Type.Missing).Activate();
                 SQL SQLupd = new SQL(Program.settings.DBServer, Program.settings.DBName);
-                SQLupd.ODB_OpenConnection();
-
-                // REPLACESTRING occurs twice and Replace swaps every occurrence, so one cell value
-                // fills both the existence check and the insert. Because the check runs first, a
-                // path that is already listed is not added a second time.
-                string nsql = "IF NOT EXISTS(SELECT * FROM SearchPath WHERE Path = 'REPLACESTRING') INSERT INTO SearchPath(Path) VALUES ('REPLACESTRING')";
-                // The rows are read down column A, starting at A1, until the first empty cell. Any
-                // rows below a gap are never read.
-                while (oXL.ActiveCell.get_Value(Missing.Value) != null)
+                try
                 {
+                    SQLupd.ODB_OpenConnection();
 
-                    try
+                    // REPLACESTRING occurs twice and Replace swaps every occurrence, so one cell value
+                    // fills both the existence check and the insert. Because the check runs first, a
+                    // path that is already listed is not added a second time.
+                    string nsql = "IF NOT EXISTS(SELECT * FROM SearchPath WHERE Path = 'REPLACESTRING') INSERT INTO SearchPath(Path) VALUES ('REPLACESTRING')";
+                    // The rows are read down column A, starting at A1, until the first empty cell. Any
+                    // rows below a gap are never read.
+                    while (oXL.ActiveCell.get_Value(Missing.Value) != null)
                     {
-                        // Single quotes in the cell are doubled before they are placed inside the
-                        // SQL literal, so a path such as O'Brien stays one literal. A row that
-                        // fails is logged and reading goes on with the next row.
-                        SQLupd.Ex_NonQuery(nsql.Replace("REPLACESTRING", oXL.ActiveCell.get_Value(Missing.Value).ToString().Replace("'", "''")));
-                    }
-                    catch (Exception ex)
-                    {
-                        Program.WriteLogEntry(Program.settings.LogFilePath, "Error querying DB with data from sheet.", ex.Message, 0);
-                    }
-                    // Selecting the cell below moves ActiveCell, and the loop condition reads
-                    // ActiveCell. Without this step the same cell would be inserted forever.
-                    oXL.ActiveCell.get_Offset(1, 0).Select();
 
+                        try
+                        {
+                            // Single quotes in the cell are doubled before they are placed inside the
+                            // SQL literal, so a path such as O'Brien stays one literal. A row that
+                            // fails is logged and reading goes on with the next row.
+                            SQLupd.Ex_NonQuery(nsql.Replace("REPLACESTRING", oXL.ActiveCell.get_Value(Missing.Value).ToString().Replace("'", "''")));
+                        }
+                        catch (Exception ex)
+                        {
+                            Program.WriteLogEntry(Program.settings.LogFilePath, "Error querying DB with data from sheet.", ex.Message, 0);
+                        }
+                        // Selecting the cell below moves ActiveCell, and the loop condition reads
+                        // ActiveCell. Without this step the same cell would be inserted forever.
+                        oXL.ActiveCell.get_Offset(1, 0).Select();
+
+                    }
                 }
-                // Excel is closed only after every row has been read. An exception thrown outside
-                // the per-row catch would leave the Excel instance and the SQL connection open.
-                oXL.Quit();
-                SQLupd.ODB_CloseConnection();
+                finally
+                {
+                    // Excel is closed after every row has been read, and so is the SQL connection;
+                    // an exception thrown outside the per-row catch closes both as well.
+                    oXL.Quit();
+                    SQLupd.ODB_CloseConnection();
+                }
             }
         }
 
