@@ -259,10 +259,10 @@ namespace PST_Migrator_for_MS_Process
                                         {
                                             string SpResults = "";
 
-                                            // The backup path swaps ".pst" for ".bak" in the file
-                                            // name, so "box.pst" gets "box.bak" beside it in the
-                                            // processing folder.
-                                            bool ScanCompleted = ScanPST(Program.settings.LocalProcessingFolder + "\\" + pst.FileName(), Program.settings.ScanPSTExePath, pst.FileName(), false, Program.settings.LocalProcessingFolder + "\\" + pst.FileName().Replace(".pst", ".bak"), true, ref SpResults, Program.settings.ScanPSTRescanCount);
+                                            // The backup path swaps the file's extension, in any
+                                            // case, for ".bak", so "box.pst" gets "box.bak" beside it
+                                            // in the processing folder.
+                                            bool ScanCompleted = ScanPST(Program.settings.LocalProcessingFolder + "\\" + pst.FileName(), Program.settings.ScanPSTExePath, pst.FileName(), false, Program.settings.LocalProcessingFolder + "\\" + System.IO.Path.ChangeExtension(pst.FileName(), ".bak"), true, ref SpResults, Program.settings.ScanPSTRescanCount);
 
                                             // Quotes are doubled here because the results are
                                             // placed inside a SQL string literal.
@@ -292,7 +292,14 @@ namespace PST_Migrator_for_MS_Process
                                                 sql.Ex_NonQuery(SQL);
                                             }
                                         }
-                                        catch { }
+                                        catch (Exception eScan)
+                                        {
+                                            Program.WriteLogEntry(Program.settings.UploadLogFilePath, "Error running ScanPST.", pst.Path + " - " + eScan.Message, 6);
+                                            Invoke(new Action(() =>
+                                            {
+                                                richTextBox2.AppendText("Error running ScanPST. " + pst.Path + "\r\n");
+                                            }));
+                                        }
                                     }
 
                                     //If previous steps were completed run AzCopy.
