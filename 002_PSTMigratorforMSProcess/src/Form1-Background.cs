@@ -105,7 +105,7 @@ namespace PST_Migrator_for_MS_Process
             // reads them. The four tables are built one after another, each on its own connection,
             // and an exception stops the ones that follow.
             Program.WriteRegSettings();
-            BuildIventoryTable();
+            BuildInventoryTable();
             BuildSearchPathTable();
             BuildPurviewResultsTable();
             BuildExcludedPathsTable();
@@ -201,7 +201,7 @@ namespace PST_Migrator_for_MS_Process
             }
         }
 
-        private static void BuildIventoryTable()
+        private static void BuildInventoryTable()
         {
             // The CREATE runs only when the table is missing, so running setup again does not
             // fail. Columns added to the column list later are handled by the ALTER pass below,
@@ -469,17 +469,17 @@ namespace PST_Migrator_for_MS_Process
 
 
             string sqlcheckcols = "SELECT COLUMN_NAME,DATA_TYPE FROM [" + Program.settings.DBName + "].INFORMATION_SCHEMA.COLUMNS WHERE TABLE_NAME = 'ExcludedPaths' ";
-            SqlDataReader columnPRResults = SQLcon.EX_Query(sqlcheckcols);
-            while (columnPRResults.Read())
+            SqlDataReader columnEPResults = SQLcon.EX_Query(sqlcheckcols);
+            while (columnEPResults.Read())
             {
-                var excol = Program.excludedColumns.FirstOrDefault(q => q.ColumnName == columnPRResults.GetFieldValue<String>(0));
+                var excol = Program.excludedColumns.FirstOrDefault(q => q.ColumnName == columnEPResults.GetFieldValue<String>(0));
                 if (excol != null) excol.ColumnFound = true;
             }
-            columnPRResults.Close();
-            var missingprcols = Program.excludedColumns.Where(s => !s.ColumnFound);
-            if (missingprcols.Any())
+            columnEPResults.Close();
+            var missingExcludedCols = Program.excludedColumns.Where(s => !s.ColumnFound);
+            if (missingExcludedCols.Any())
             {
-                foreach (var c in missingprcols)
+                foreach (var c in missingExcludedCols)
                 {
                     string columnsql = "";
                     switch (c.ColumnClass)
@@ -593,7 +593,7 @@ namespace PST_Migrator_for_MS_Process
             {
 
                 ExcludedPathsLoad();
-                SQL SQLcopy = new SQL(Program.settings.DBServer, Program.settings.DBName);
+                SQL SQLcon = new SQL(Program.settings.DBServer, Program.settings.DBName);
 
                 this.Invoke((Action)(() =>
                 {
@@ -602,10 +602,10 @@ namespace PST_Migrator_for_MS_Process
                 }));
 
                 Program.WriteLogEntry(Program.settings.InvLogFilePath, "Getting paths to inventory", "", 0);
-                SQLcopy.ODB_OpenConnection();
+                SQLcon.ODB_OpenConnection();
                 // The first column of every row returned by the stored inventory query is taken as
                 // a path.
-                SqlDataReader gs = SQLcopy.EX_Query(Program.settings.InventorySQL);
+                SqlDataReader gs = SQLcon.EX_Query(Program.settings.InventorySQL);
                 List<String> gp = new List<String>();
 
                 while (gs.Read())
@@ -661,7 +661,7 @@ namespace PST_Migrator_for_MS_Process
                             if (!Program.excludedPaths.Contains(s, StringComparer.OrdinalIgnoreCase))
                             {
 
-                                ProcessFile(s, ref SQLcopy);
+                                ProcessFile(s, ref SQLcon);
 
                             }
                             else
@@ -674,7 +674,7 @@ namespace PST_Migrator_for_MS_Process
                             if (!Program.excludedPaths.Contains(s, StringComparer.OrdinalIgnoreCase))
                             {
 
-                                ProcessDir(s, ref SQLcopy);
+                                ProcessDir(s, ref SQLcon);
                             }
                             else
                             {
@@ -695,7 +695,7 @@ namespace PST_Migrator_for_MS_Process
                             if (Program.settings.VerboseLog)
                             { Program.WriteLogEntry(Program.settings.InvLogFilePath, sqlstring, "", 0); }
 
-                            SQLcopy.Ex_NonQuery(sqlstring);
+                            SQLcon.Ex_NonQuery(sqlstring);
                         }
 
                     }
@@ -704,7 +704,7 @@ namespace PST_Migrator_for_MS_Process
 
                 // The flag is cleared after a normal end, so the next click starts a fresh run.
                 Program.invRunning = false;
-                SQLcopy.ODB_CloseConnection();
+                SQLcon.ODB_CloseConnection();
             }
 
             bw1Running = false;

@@ -192,14 +192,14 @@ namespace PST_Migrator_for_MS_Process
                                         // The path is written with single quotes doubled to fit
                                         // the SQL literal, and booleans are written as "True" or
                                         // "False", the same text the reader compares against.
-                                        string SQL = "IF NOT EXISTS(SELECT * FROM Inventory WHERE PstPath = '" + pst.Path.Replace("'", "''") + "') INSERT INTO Inventory(PstPath, SourceExists, RecordModified) VALUES ('" + pst.Path.Replace("'", "''") + "', '" + pst.SourceExists.ToString() + "', '" + DateTime.Now.ToString() + "') ELSE UPDATE Inventory SET SourceExists = '" + pst.SourceExists.ToString() + "', RecordModified = '" + DateTime.Now.ToString() + "'  WHERE PstPath = '" + pst.Path.Replace("'", "''") + "'";
+                                        string sqlQry = "IF NOT EXISTS(SELECT * FROM Inventory WHERE PstPath = '" + pst.Path.Replace("'", "''") + "') INSERT INTO Inventory(PstPath, SourceExists, RecordModified) VALUES ('" + pst.Path.Replace("'", "''") + "', '" + pst.SourceExists.ToString() + "', '" + DateTime.Now.ToString() + "') ELSE UPDATE Inventory SET SourceExists = '" + pst.SourceExists.ToString() + "', RecordModified = '" + DateTime.Now.ToString() + "'  WHERE PstPath = '" + pst.Path.Replace("'", "''") + "'";
 
                                         if (Program.settings.VerboseLog)
                                         {
-                                            Program.WriteLogEntry(Program.settings.UploadLogFilePath, SQL, "", 0);
+                                            Program.WriteLogEntry(Program.settings.UploadLogFilePath, sqlQry, "", 0);
                                         }
 
-                                        sql.Ex_NonQuery(SQL);
+                                        sql.Ex_NonQuery(sqlQry);
 
                                         Program.WriteLogEntry(Program.settings.UploadLogFilePath, "Setting SourceExists to false.", pst.Path, 0);
 
@@ -212,14 +212,14 @@ namespace PST_Migrator_for_MS_Process
                                     //If local file does not exist and ScanPst showed completed set to false.
                                     if (!System.IO.File.Exists(Program.settings.LocalProcessingFolder + "\\" + pst.FileName()) & pst.ScanPSTCompleted == true)
                                     {
-                                        string SQL = "IF NOT EXISTS(SELECT * FROM Inventory WHERE PstPath = '" + pst.Path.Replace("'", "''") + "') INSERT INTO Inventory(PstPath, ScanPSTCompleted, RecordModified) VALUES ('" + pst.Path.Replace("'", "''") + "', '" + false.ToString() + "', '" + DateTime.Now.ToString() + "') ELSE UPDATE Inventory SET ScanPSTCompleted = '" + false.ToString() + "', RecordModified = '" + DateTime.Now.ToString() + "'  WHERE PstPath = '" + pst.Path.Replace("'", "''") + "'";
+                                        string sqlQry = "IF NOT EXISTS(SELECT * FROM Inventory WHERE PstPath = '" + pst.Path.Replace("'", "''") + "') INSERT INTO Inventory(PstPath, ScanPSTCompleted, RecordModified) VALUES ('" + pst.Path.Replace("'", "''") + "', '" + false.ToString() + "', '" + DateTime.Now.ToString() + "') ELSE UPDATE Inventory SET ScanPSTCompleted = '" + false.ToString() + "', RecordModified = '" + DateTime.Now.ToString() + "'  WHERE PstPath = '" + pst.Path.Replace("'", "''") + "'";
 
                                         if (Program.settings.VerboseLog)
                                         {
-                                            Program.WriteLogEntry(Program.settings.UploadLogFilePath, SQL, "", 0);
+                                            Program.WriteLogEntry(Program.settings.UploadLogFilePath, sqlQry, "", 0);
                                         }
 
-                                        sql.Ex_NonQuery(SQL);
+                                        sql.Ex_NonQuery(sqlQry);
 
                                         pst.ScanPSTCompleted = false;
 
@@ -282,14 +282,14 @@ namespace PST_Migrator_for_MS_Process
                                             {
                                                 pst.ScanPSTCompleted = ScanCompleted;
 
-                                                string SQL = "IF NOT EXISTS(SELECT * FROM Inventory WHERE PstPath = '" + pst.Path.Replace("'", "''") + "') INSERT INTO Inventory(PstPath, ScanPSTCompleted, ScanPSTTimeStamp, ScanPSTResults, RecordModified) VALUES ('" + pst.Path.Replace("'", "''") + "', '" + "True" + "', '" + DateTime.Now.ToString() + "', '" + SpResults + "', '" + DateTime.Now.ToString() + "') ELSE UPDATE Inventory SET ScanPSTCompleted = '" + "True" + "', ScanPSTTimeStamp = '" + DateTime.Now.ToString() + "', ScanPSTResults = '" + pst.ScanPSTResults + "', RecordModified = '" + DateTime.Now.ToString() + "'  WHERE PstPath = '" + pst.Path.Replace("'", "''") + "'";
+                                                string sqlQry = "IF NOT EXISTS(SELECT * FROM Inventory WHERE PstPath = '" + pst.Path.Replace("'", "''") + "') INSERT INTO Inventory(PstPath, ScanPSTCompleted, ScanPSTTimeStamp, ScanPSTResults, RecordModified) VALUES ('" + pst.Path.Replace("'", "''") + "', '" + "True" + "', '" + DateTime.Now.ToString() + "', '" + SpResults + "', '" + DateTime.Now.ToString() + "') ELSE UPDATE Inventory SET ScanPSTCompleted = '" + "True" + "', ScanPSTTimeStamp = '" + DateTime.Now.ToString() + "', ScanPSTResults = '" + pst.ScanPSTResults + "', RecordModified = '" + DateTime.Now.ToString() + "'  WHERE PstPath = '" + pst.Path.Replace("'", "''") + "'";
 
                                                 if (Program.settings.VerboseLog)
                                                 {
-                                                    Program.WriteLogEntry(Program.settings.UploadLogFilePath, SQL, "", 0);
+                                                    Program.WriteLogEntry(Program.settings.UploadLogFilePath, sqlQry, "", 0);
                                                 }
 
-                                                sql.Ex_NonQuery(SQL);
+                                                sql.Ex_NonQuery(sqlQry);
                                             }
                                         }
                                         catch (Exception eScan)
@@ -306,7 +306,7 @@ namespace PST_Migrator_for_MS_Process
                                     if (CopyCompleted == true && pst.ScanPSTCompleted == true && pst.AzCopyCompleted == false && pst.ImportCompleted == false && pst.DeletionCompleted == false)
                                     {
                                         string AzNewFileName = CreateFileName(pst);
-                                        string SQL;
+                                        string sqlQry;
 
 
                                         // Names of 3 characters or fewer are not used for the
@@ -350,23 +350,23 @@ namespace PST_Migrator_for_MS_Process
                                         // Success needs both the true return and exit code 0.
                                         // exitCode starts at 99 so that a run which never sets it
                                         // cannot pass as success.
-                                        if (AzCompleted == true && exitCode == 00)
+                                        if (AzCompleted == true && exitCode == 0)
                                         {
                                             pst.AzCopyCompleted = AzCompleted;
 
 
                                             // The stored AzCopyFileName is the renamed file, which
                                             // links the inventory row to the uploaded object.
-                                            SQL = "IF NOT EXISTS(SELECT * FROM Inventory WHERE PstPath = '" + pst.Path.Replace("'", "''") + "') INSERT INTO Inventory(PstPath, AZCopyCompleted, AzCopyTimeStamp, AzCopyFileName, RecordModified) VALUES ('" + pst.Path.Replace("'", "''") + "', '" + pst.AzCopyCompleted.ToString() + "', '" + DateTime.Now.ToString() + "', '" + pst.AzCopyFileName.Replace("'", "''") + "', '" + DateTime.Now.ToString() + "') ELSE UPDATE Inventory SET AZCopyCompleted = '" + pst.AzCopyCompleted.ToString() + "', AzCopyTimeStamp = '" + DateTime.Now.ToString() + "', AzCopyFileName = '" + pst.AzCopyFileName.Replace("'", "''") + "', RecordModified = '" + DateTime.Now.ToString() + "'  WHERE PstPath = '" + pst.Path.Replace("'", "''") + "'";
+                                            sqlQry = "IF NOT EXISTS(SELECT * FROM Inventory WHERE PstPath = '" + pst.Path.Replace("'", "''") + "') INSERT INTO Inventory(PstPath, AZCopyCompleted, AzCopyTimeStamp, AzCopyFileName, RecordModified) VALUES ('" + pst.Path.Replace("'", "''") + "', '" + pst.AzCopyCompleted.ToString() + "', '" + DateTime.Now.ToString() + "', '" + pst.AzCopyFileName.Replace("'", "''") + "', '" + DateTime.Now.ToString() + "') ELSE UPDATE Inventory SET AZCopyCompleted = '" + pst.AzCopyCompleted.ToString() + "', AzCopyTimeStamp = '" + DateTime.Now.ToString() + "', AzCopyFileName = '" + pst.AzCopyFileName.Replace("'", "''") + "', RecordModified = '" + DateTime.Now.ToString() + "'  WHERE PstPath = '" + pst.Path.Replace("'", "''") + "'";
 
                                             if (Program.settings.VerboseLog)
                                             {
                                                 // This statement goes to the main log, not to the
                                                 // upload log used elsewhere in this method.
-                                                Program.WriteLogEntry(Program.settings.LogFilePath, SQL, "", 0);
+                                                Program.WriteLogEntry(Program.settings.LogFilePath, sqlQry, "", 0);
                                             }
 
-                                            sql.Ex_NonQuery(SQL);
+                                            sql.Ex_NonQuery(sqlQry);
                                         }
                                         else
                                         {
@@ -385,7 +385,7 @@ namespace PST_Migrator_for_MS_Process
                                             richTextBox2.AppendText("Cleaning-up temp files. " + pst.Path + "\r\n");
                                         }));
 
-                                        bool CleanupCompleted = CleanupProcessingFolder(Program.settings.LocalProcessingFolder);
+                                        CleanupProcessingFolder(Program.settings.LocalProcessingFolder);
                                     }
                                 }
                                 else
@@ -598,14 +598,14 @@ namespace PST_Migrator_for_MS_Process
                                     //Update SQL with SourceExists = False.
                                     pst.SourceExists = false;
 
-                                    string SQL = "IF NOT EXISTS(SELECT * FROM Inventory WHERE PstPath = '" + pst.Path.Replace("'", "''") + "') INSERT INTO Inventory(PstPath, SourceExists, RecordModified) VALUES ('" + pst.Path.Replace("'", "''") + "', '" + pst.SourceExists.ToString() + "', '" + DateTime.Now.ToString() + "') ELSE UPDATE Inventory SET SourceExists = '" + pst.SourceExists.ToString() + "', RecordModified = '" + DateTime.Now.ToString() + "'  WHERE PstPath = '" + pst.Path.Replace("'", "''") + "'";
+                                    string sqlQry = "IF NOT EXISTS(SELECT * FROM Inventory WHERE PstPath = '" + pst.Path.Replace("'", "''") + "') INSERT INTO Inventory(PstPath, SourceExists, RecordModified) VALUES ('" + pst.Path.Replace("'", "''") + "', '" + pst.SourceExists.ToString() + "', '" + DateTime.Now.ToString() + "') ELSE UPDATE Inventory SET SourceExists = '" + pst.SourceExists.ToString() + "', RecordModified = '" + DateTime.Now.ToString() + "'  WHERE PstPath = '" + pst.Path.Replace("'", "''") + "'";
 
                                     if (Program.settings.VerboseLog)
                                     {
-                                        Program.WriteLogEntry(Program.settings.LogFilePath, SQL, "", 0);
+                                        Program.WriteLogEntry(Program.settings.LogFilePath, sqlQry, "", 0);
                                     }
 
-                                    sql.Ex_NonQuery(SQL);
+                                    sql.Ex_NonQuery(sqlQry);
 
                                     Program.WriteLogEntry(Program.settings.LogFilePath, "Setting SourceExists to false.", pst.Path, 0);
 
@@ -629,14 +629,14 @@ namespace PST_Migrator_for_MS_Process
                                         {
                                             pst.DeletionCompleted = true;
 
-                                            string SQL = "IF NOT EXISTS(SELECT * FROM Inventory WHERE PstPath = '" + pst.Path.Replace("'", "''") + "') INSERT INTO Inventory(PstPath, DeletionCompleted, DeletionCompletedTimeStamp, RecordModified) VALUES ('" + pst.Path.Replace("'", "''") + "', '" + pst.DeletionCompleted.ToString() + "', '" + DateTime.Now.ToString() + "', '" + DateTime.Now.ToString() + "') ELSE UPDATE Inventory SET DeletionCompleted = '" + pst.DeletionCompleted.ToString() + "', DeletionCompletedTimeStamp = '" + DateTime.Now.ToString() + "', RecordModified = '" + DateTime.Now.ToString() + "'  WHERE PstPath = '" + pst.Path.Replace("'", "''") + "'";
+                                            string sqlQry = "IF NOT EXISTS(SELECT * FROM Inventory WHERE PstPath = '" + pst.Path.Replace("'", "''") + "') INSERT INTO Inventory(PstPath, DeletionCompleted, DeletionCompletedTimeStamp, RecordModified) VALUES ('" + pst.Path.Replace("'", "''") + "', '" + pst.DeletionCompleted.ToString() + "', '" + DateTime.Now.ToString() + "', '" + DateTime.Now.ToString() + "') ELSE UPDATE Inventory SET DeletionCompleted = '" + pst.DeletionCompleted.ToString() + "', DeletionCompletedTimeStamp = '" + DateTime.Now.ToString() + "', RecordModified = '" + DateTime.Now.ToString() + "'  WHERE PstPath = '" + pst.Path.Replace("'", "''") + "'";
 
                                             if (Program.settings.VerboseLog)
                                             {
-                                                Program.WriteLogEntry(Program.settings.LogFilePath, SQL, "", 0);
+                                                Program.WriteLogEntry(Program.settings.LogFilePath, sqlQry, "", 0);
                                             }
 
-                                            sql.Ex_NonQuery(SQL);
+                                            sql.Ex_NonQuery(sqlQry);
 
                                             Program.WriteLogEntry(Program.settings.LogFilePath, "Removal completed.", pst.Path, 0);
 

@@ -57,9 +57,7 @@ namespace PST_Migrator_for_MS_Process
         {
             SqlCommand command = new SqlCommand(strQuery, sqlConnection);
 
-            SqlDataReader sqlReader = command.ExecuteReader();
-
-            return sqlReader;
+            return command.ExecuteReader();
 
 
         }
@@ -76,7 +74,7 @@ namespace PST_Migrator_for_MS_Process
             SqlDataReader sqlReader = command.ExecuteReader();
 
             List<PointF> pointList = new List<PointF>();
-            float prevYValue = (float)0.0;
+            float prevYValue = 0f;
             // The reader is closed even when a row fails to parse, so the connection stays usable.
             try
             {
@@ -113,13 +111,11 @@ namespace PST_Migrator_for_MS_Process
 
         public PointF SetPoint(float X, float Y)
         {
-            PointF point = new PointF
+            return new PointF
             {
                 X = X,
                 Y = Y
             };
-
-            return point;
 
         }
 

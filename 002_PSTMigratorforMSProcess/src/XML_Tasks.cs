@@ -18,9 +18,7 @@ namespace PST_Migrator_for_MS_Process
             XmlWriter xmlWriter = XmlWriter.Create(textWriter);
             xmlSerializer.Serialize(xmlWriter, o);
 
-            string xml = textWriter.ToString();
-
-            return xml;
+            return textWriter.ToString();
         }
         /// <summary>
         /// Parses XML produced by SerializeObject back into Settings. Elements that are missing
